@@ -32,7 +32,7 @@ namespace Template.Helpers
         MenuPanel menuPanel;
         Settings settings;
         /// <summary>
-        /// Starts at -1 so the first ContinuePressed moves to step 0.
+        /// Init sets it to -1 so the first ContinuePressed moves to step 0.
         /// </summary>
         int stepCounter = -1;
 
@@ -40,6 +40,7 @@ namespace Template.Helpers
         {
             this.settings = settings;
             this.menuPanel = menuPanel;
+            stepCounter = -1;
 
             // With null settings the dialog stays idle; ContinuePressed would then throw.
             if (settings == null)

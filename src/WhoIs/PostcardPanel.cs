@@ -283,7 +283,7 @@ namespace Template.WhoIs
 
         public void ShowButtonCompleted()
         {
-            ShowButtonsDelayed(settings.ButtonShowDelay, true, true);
+            animHelper.ActivateGameObjectsDelayed(settings.ButtonShowDelay, 0, true, null, null, collectionButton);
         }
 
         #region  Button Send
@@ -306,7 +306,7 @@ namespace Template.WhoIs
 
             //if playin in MenuScene: back to CollectionPanel
             else
-                menuManager.ActivatePanel(settings.collectionPanel);
+                menuManager.ActivatePanel(settings.collectionPanel, false, false);
         }
         #endregion
 

@@ -85,9 +85,9 @@ namespace Template.WhoIs
         protected delegate void MenuEventString (string description);
 
         protected abstract MenuEvent ReturnMenuEventMethod (string description);
-        protected abstract MenuEventString ReturnMenuEventStringMethod (string description);
-        protected abstract MenuEvent ReturnMenuEventIndexMethod (int index);
-        protected abstract MenuEventInt ReturnMenuEventIntMethod (int parameter);
+        protected virtual MenuEventString ReturnMenuEventStringMethod (string description) { return null; }
+        protected virtual MenuEvent ReturnMenuEventIndexMethod (int index) { return null; }
+        protected virtual MenuEventInt ReturnMenuEventIntMethod (int parameter) { return null; }
 
         /// <summary>
         /// ButtonClicked, GenericEvent and InputFieldValueChanged all route through

@@ -88,7 +88,7 @@ namespace Template.WhoIs
             // shown.
             usernameTxt.text = gameSettings.gameManagerSettings.useLoginManager ? loginManager.ReturnActiveUserName() : gameSettings.gameManagerSettings.defaultUserName;
             coinsTxt.text = gameSettings.gameManagerSettings.useLoginManager ? loginManager.activeUserData.coins.ToString() : gameManager.userCoins.ToString();
-            GameDifficultySettings gameDifficultySettings = gameManager.settings.ReturnGameDifficultySet
+            GameDifficultySet gameDifficultySettings = gameManager.settings.ReturnGameDifficultySet
                 (gameSettings.gameManagerSettings.useLoginManager 
                 ? loginManager.activeUserData.userSaveJson.gameDifficulty.ToEnum<GameDifficulty>() : gameManager.settings.defaultGameDifficulty);
             difficultyTxt.text = string.Format(localization.Txt(settings.difficultyLocaleKeyVar), localization.Txt(gameDifficultySettings.localeKey));

@@ -32,6 +32,8 @@ namespace Template.WhoIs
             public string languageButton;
             public string disclaimerButton;
             public string backButton;
+            public string playerNameInputField;
+            public string playerPasswordInputField;
 
             public int minUsernameCharacters;
             public int minPasswordCharacters;
@@ -214,6 +216,8 @@ namespace Template.WhoIs
         private void InitInputTexts()
         {
             ClearInputFields();
+            // Login acts on the saved active user, so the list is loaded here as the dropdown does.
+            loginManager.Init();
             uiTabNavigator.SortSelectables();            
 
             // Focus is not set on mobile, so the on-screen keyboard does not pop up at once.
@@ -291,7 +295,7 @@ namespace Template.WhoIs
         public void PopulateDropDownList(CustomDropdownList dropDownList, int selectedIndex)
         {
             List<CustomDropdownItem.Settings> items = new List<CustomDropdownItem.Settings>();
-            List<string> userNames = loginManager.ReturnUserNames();
+            List<string> userNames = loginManager.ReturnUserNames().ToList();
 
             // Empty names are dropped from the list, so a dropdown position can differ from the
             // position in ReturnUserNames when such entries exist.
@@ -375,7 +379,8 @@ namespace Template.WhoIs
                 nextAction = ShowGameDifficultyPanel;
             }
 
-            newUserPanel.SetNextAction(new NextAction(nextAction, false));          
+            // The panel stays open under the next ones, since NewUserCompleted reads its username.
+            newUserPanel.SetNextAction(new NextAction(nextAction, false), false);          
             newUserPanel.ShowPanel(true);
         }
 
@@ -587,6 +592,8 @@ namespace Template.WhoIs
             if (newUserButton == null) { newUserButton = menuManager.ReturnMenuPanelItemComponent<Button>(newUserButton, settings.mainPanel, settings.newUserButton); }          
             if (exitButton == null) { exitButton = menuManager.ReturnMenuPanelItemComponent<Button>(exitButton, settings.mainPanel, settings.exitButton); }
             if (loginDropDownList == null) { loginDropDownList = menuManager.ReturnMenuPanelItemComponent<CustomDropdownList>(loginDropDownList, settings.mainPanel, settings.loginDropDownList); }
+            if (playerNameInputField == null) { playerNameInputField = menuManager.ReturnMenuPanelItemComponent<TMP_InputField>(playerNameInputField, settings.mainPanel, settings.playerNameInputField); }
+            if (playerPasswordInputField == null) { playerPasswordInputField = menuManager.ReturnMenuPanelItemComponent<TMP_InputField>(playerPasswordInputField, settings.mainPanel, settings.playerPasswordInputField); }
         }
 
         public override void OnStateExit(SceneStates newState)

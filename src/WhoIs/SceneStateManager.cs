@@ -18,6 +18,8 @@ namespace Template.WhoIs
             public bool debugOn;            
         }
 
+        public enum PlayerActionType { SelectAnswer, AnswerFeedbackCompleted, TreasureSpeechCompleted }
+
         private SceneStates currentState = SceneStates.none;        
         public ISceneState currentStateHandler;
 

@@ -396,8 +396,10 @@ namespace WhoIs.Example
             var options = Add<OptionsPanel>(panel.gameObject, bind: true);
             options.musicToggle = Toggle("musicToggle", panel.transform, "Music", options.MusicToggleChanged);
             options.effectsToggle = Toggle("effectsToggle", panel.transform, "Sound effects", options.EffectsToggleChanged);
-            MenuButton("resumeButton", panel.transform);
-            MenuButton("optionsExitButton", panel.transform);
+            // The options state shows this panel itself, not through the menu manager, so its
+            // labels are the scene's own.
+            MenuButton("resumeButton", panel.transform).GetComponentInChildren<TextMeshProUGUI>().text = "Resume";
+            MenuButton("optionsExitButton", panel.transform).GetComponentInChildren<TextMeshProUGUI>().text = "Leave level";
         }
 
         Toggle Toggle(string name, Transform parent, string label, UnityAction<bool> onChange)

@@ -67,11 +67,23 @@ namespace WhoIs.Tests
 
         public AnswerItem Answer(bool correct) => Enumerable.Range(1, 3).Select(i => game.Find("answer" + i).GetComponent<AnswerItem>()).First(item => item.gameObject.activeSelf && item.isCorrect == correct);
 
+        /// <summary>Unlocks the active user's levels and marks all but the given ids completed, and saves them.</summary>
+        public void CompleteLevels(params int[] except)
+        {
+            var loginManager = game.Resolve<LoginManager>();
+            foreach (var level in loginManager.activeUserData.levels)
+            {
+                level.status = except.Contains(level.levelId) ? level.status : LevelStatus.completed.ToString();
+                level.locked = false;
+            }
+            loginManager.SaveActiveUserData();
+        }
+
         /// <summary>Answers the shown question and waits for the next one.</summary>
         public void Reply(bool correct)
         {
             Click(Answer(correct).name);
-            game.Wait(3);
+            game.Wait(3.5f);
         }
     }
 }

@@ -435,6 +435,7 @@ namespace WhoIs.Example
                 if (description != "correctAnswers" && description != "wrongAnswers")
                     results.extraLines.Add(line);
             }
+            results.starToggles = Enumerable.Range(1, 3).Select(i => Obj("star" + i, panel.transform).AddComponent<Toggle>()).ToList();
             foreach (var set in new[] { "completedPerfect", "completed", "incomplete" })
                 results.resultSets.Add(new ResultsGUI.ResultSet { description = set, background = new Sprite(set + "-background"), foreground = new Sprite(set + "-foreground"), decor = new Sprite(set + "-decor"), particle = set == "incomplete" ? null : prefabs["Sparkle"], audioClip = new AudioClip(set) });
             MenuButton("okButton", panel.transform);

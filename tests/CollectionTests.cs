@@ -54,6 +54,7 @@ namespace WhoIs.Tests
             play.Reply(true);
             play.Reply(true);
             play.Reply(false);
+            Assert.False(play.Shown("coinsEarned"));
             play.Click("okButton");
 
             Assert.True(play.Shown("postcardPanel"));

@@ -97,8 +97,10 @@ namespace WhoIs.Tests
 
             Assert.True(play.Shown("loginPanel"));
             Assert.Equal("logo-es", play.game.Find("logoErasmus").GetComponent<UnityEngine.UI.Image>().sprite.name);
-            Assert.Equal("Nivel extra", play.game.Resolve<Localization>().Txt("bonus"));
             Assert.Equal("¿Quién es el rey de los dioses?", play.game.Resolve<ContentManager>().difficultyLevels[0].questions[0].questionText);
+            play.Click("loginButton", "playButton");
+            Assert.Equal("Dificultad: Fácil", play.Text("difficultyTxt"));
+            Assert.Equal("Nivel extra", play.Text("unit1Level3Txt"));
         }
 
         [Fact]
@@ -123,7 +125,7 @@ namespace WhoIs.Tests
 
             play.Click("helpButton");
             Assert.Equal("Page 1 of 3", play.Text("helpTitle"));
-            play.Click("helpNextButton", "helpNextButton");
+            play.Click("helpNextButton", "helpNextButton", "helpNextButton");
             Assert.Equal("Page 3 of 3", play.Text("helpTitle"));
             Assert.True(play.Shown("helpPage3"));
             play.Click("closeHelpButton");

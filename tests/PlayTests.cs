@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Template.Helpers;
 using Template.WhoIs;
 using UnityEngine.UI;
@@ -77,8 +78,7 @@ namespace WhoIs.Tests
             play.Reply(true);
 
             play.Click("hermesOption", "hermesConfirm");
-            var hinted = play.game.Find("answer1").GetComponent<AnswerItem>();
-            hinted = hinted.correctMark.activeSelf || hinted.wrongMark.activeSelf ? hinted : play.game.Find(play.game.Find("answer2").GetComponent<AnswerItem>().wrongMark.activeSelf || play.game.Find("answer2").GetComponent<AnswerItem>().correctMark.activeSelf ? "answer2" : "answer3").GetComponent<AnswerItem>();
+            var hinted = play.game.Find("answerGUI").GetComponentsInChildren<AnswerItem>().Single(item => item.correctMark.activeSelf || item.wrongMark.activeSelf);
             Assert.Equal("Hermes says: " + hinted.answerTxt.text + (hinted.isCorrect ? " is right!" : " is wrong."), play.Text("hermesMessage"));
             play.Reply(true);
             play.Reply(true);

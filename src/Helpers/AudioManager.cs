@@ -36,7 +36,8 @@ namespace Template.Helpers
         public void SelectAndStartMusic(bool randomClip, string musicClipName)
         {
             AudioClip clip = musicClipName != null ? soundSettings.ReturnMusicClip(musicClipName)
-                : (randomClip && soundSettings.musicClips.Count > 0 ? soundSettings.musicClips.RandomOption() : soundSettings.musicClips.Count > 0 ? soundSettings.musicClips[0] : null);
+                : soundSettings.musicClips.Count == 0 ? null
+                : randomClip ? soundSettings.musicClips.RandomOption() : soundSettings.musicClips[0];
             musicSource.clip = clip;
             musicSource.loop = true;
             if (soundSettings.musicOn && clip != null)

@@ -21,7 +21,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public override string ToString() => "(" + x + ", " + y + ", " + z + ")";
     }
 
     public struct Vector2
@@ -51,7 +50,6 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public static Color white => new Color(1, 1, 1, 1);
     }
 
     public static class Mathf
@@ -65,12 +63,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            random = new System.Random(seed);
-        }
+        static readonly System.Random random = new System.Random();
 
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)random.NextDouble() * (maxInclusive - minInclusive);
 
@@ -96,11 +89,9 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        WindowsPlayer = 2,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        WebGLPlayer = 17
+        LinuxPlayer = 13
     }
 
     public static class Application
@@ -126,10 +117,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Tab = 9,
         Return = 13,
-        Escape = 27,
         KeypadEnter = 271
     }
 
@@ -201,8 +190,6 @@ namespace UnityEngine
                 asset = new TextAsset { name = name, text = File.ReadAllText(file) };
             else if (typeof(T) == typeof(Sprite))
                 asset = new Sprite(name);
-            else if (typeof(T) == typeof(AudioClip))
-                asset = new AudioClip(name);
             else
                 return null;
             return (T)asset;

@@ -210,7 +210,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Transform parent => parentTransform;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {

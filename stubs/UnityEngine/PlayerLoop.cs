@@ -36,7 +36,6 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
     }
 
     public static class PlayerLoop
@@ -47,9 +46,9 @@ namespace UnityEngine
         static readonly List<(Object target, float time)> destroyQueue = new List<(Object, float)>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
-        public static bool running { get; private set; }
+        static bool running;
+        static int frameCount;
         public static bool quitRequested { get; internal set; }
-        public static int frameCount { get; private set; }
         public static IReadOnlyList<GameObject> sceneRoots => roots;
 
         /// <summary>Empties the scene and resets the clock, for a new run.</summary>

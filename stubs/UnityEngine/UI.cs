@@ -92,7 +92,7 @@ namespace UnityEngine.UI
 
     public abstract class Graphic : UIBehaviour
     {
-        public virtual Color color { get; set; } = Color.white;
+        public virtual Color color { get; set; } = new Color(1, 1, 1, 1);
         public virtual Material material { get; set; }
 
         /// <summary>The alpha the graphic is drawn with, on top of its colour (set at once here).</summary>

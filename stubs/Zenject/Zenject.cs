@@ -32,6 +32,7 @@ namespace Zenject
         void FixedTick();
     }
 
+    /// <summary>A binding that can't be resolved or an error in an inject method.</summary>
     public class ZenjectException : Exception
     {
         public ZenjectException(string message) : base(message)

@@ -19,9 +19,12 @@ namespace WhoIs.Tests
         public readonly string dataPath;
         readonly StringWriter log = new StringWriter();
         readonly TextWriter console = Console.Out;
+        readonly bool ownsDataPath;
 
+        /// <summary>With a data path, a later run on an earlier run's save folder.</summary>
         public Play(string dataPath = null)
         {
+            ownsDataPath = dataPath == null;
             this.dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "whois-tests", Guid.NewGuid().ToString());
             Console.SetOut(log);
             game.Start(this.dataPath);
@@ -32,6 +35,8 @@ namespace WhoIs.Tests
         public void Dispose()
         {
             Console.SetOut(console);
+            if (ownsDataPath && Directory.Exists(dataPath))
+                Directory.Delete(dataPath, true);
             Assert.DoesNotContain("[Exception]", Log);
             Assert.DoesNotContain("[Error]", Log);
         }

@@ -9,10 +9,11 @@ namespace WhoIs.Tests
         [Fact]
         public void FirstStartSavesTheSoundSettingsAndOpensLogin_ASecondAppliesTheSavedVolumes()
         {
-            string dataPath;
-            using (var play = new Play())
+            string dataPath = Path.Combine(Path.GetTempPath(), "whois-tests", "start");
+            if (Directory.Exists(dataPath))
+                Directory.Delete(dataPath, true);
+            using (var play = new Play(dataPath))
             {
-                dataPath = play.dataPath;
                 Assert.Contains("Who Is 1.0.0", play.Log);
                 Assert.True(play.Shown("loginPanel"));
                 Assert.Contains("\"musicVolume\": \"0.8\"", File.ReadAllText(Path.Combine(dataPath, "gameSettings.json")));

@@ -27,7 +27,8 @@ namespace WhoIs.Tests
             Assert.False(play.Shown("helpPenaltyCoins"));
             Assert.Contains("\"completeCondition\":\"completed\"", play.Log);
             play.Click("okButton");
-            Assert.True(play.Shown("levelSelectionPanel"));
+            Assert.Equal("status-hard", play.game.Find("unit1Level1Status").GetComponent<Image>().sprite.name);
+            Assert.Equal("60", play.Text("coinsTxt"));
 
             play.OpenLevel("unit1Level1", "easy");
             play.Reply(true);

@@ -26,15 +26,6 @@ namespace WhoIs.Tests
             Assert.True(play.Shown("unit1Level3Lock"));
             Assert.False(play.Shown("unit1Level1Status"));
 
-            play.OpenLevel("unit1Level1", "hard");
-            play.Reply(true);
-            play.Reply(true);
-            play.Reply(true);
-            play.Click("okButton");
-            Assert.True(play.Shown("unit1Level1Status"));
-            Assert.Equal("status-hard", Sprite(play, "unit1Level1Status"));
-            Assert.Equal("60", play.Text("coinsTxt"));
-
             play.Click("collectionButton");
             Assert.True(play.Shown("collectionPanel"));
             play.Click("collectionBackButton", "levelBackButton");

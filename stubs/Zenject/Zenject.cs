@@ -212,9 +212,8 @@ namespace Zenject
         {
             if (provider.hasInstance)
                 return provider.instance;
-            if (provider.create != null && !provider.single)
-                return provider.create();
             object created;
+            // A factory binding makes its factory once.
             if (provider.create != null)
             {
                 created = provider.create();

@@ -159,7 +159,6 @@ namespace WhoIs.Example
             Text("gameTitle", menuCommon, "Who Is?");
 
             menuManager = Add<MenuManager>(Obj("MenuManager", null), bind: true);
-            menuManager.menuBlocker = Img("menuBlocker", menuManager.transform, shown: false).gameObject;
             BuildLogin();
             BuildMenu();
             BuildLevelSelection();
@@ -243,6 +242,9 @@ namespace WhoIs.Example
             var helpButton = MenuButton("helpButton", panel);
             MenuButton("logoutButton", panel);
             MenuButton("menuExitButton", panel);
+            // The shared blocker is drawn over the login and menu panels and under the panels
+            // opened over them with it, such as help.
+            menuManager.menuBlocker = Img("menuBlocker", menuManager.transform, shown: false).gameObject;
 
             var help = Panel("helpPanel", menuManager.transform);
             var info = help.gameObject.AddComponent<InfoPanel>();
@@ -288,7 +290,7 @@ namespace WhoIs.Example
                     level.lessonButton.image = level.gameObject.AddComponent<Image>();
                     level.lessonButton.onClick.AddListener(level.LevelButtonClicked);
                     level.lessonTxt = Text(name + "Txt", level.transform);
-                    level.statusImage = Img(name + "Status", level.transform);
+                    level.statusImage = Img(name + "Status", level.transform, "status-completed");
                     level.lockImage = Img(name + "Lock", level.transform, "lock", false);
                     level.unlockCoins = Text(name + "Price", level.transform, "30", false).gameObject;
                     unit.levels.Add(level);
@@ -394,6 +396,8 @@ namespace WhoIs.Example
         {
             var panel = Panel("optionsPanel", menuManager.transform);
             var options = Add<OptionsPanel>(panel.gameObject, bind: true);
+            // The panel's full-screen backdrop covers the play screen under it.
+            Img("optionsBlocker", panel.transform);
             options.musicToggle = Toggle("musicToggle", panel.transform, "Music", options.MusicToggleChanged);
             options.effectsToggle = Toggle("effectsToggle", panel.transform, "Sound effects", options.EffectsToggleChanged);
             // The options state shows this panel itself, not through the menu manager, so its
@@ -453,10 +457,11 @@ namespace WhoIs.Example
                 int index = i;
                 string name = "albumItem" + (i + 1);
                 var item = Obj(name, album.itemParent.transform).AddComponent<AlbumItem>();
-                item.gameObject.AddComponent<Button>().onClick.AddListener(() => album.AlbumItemClicked(index));
                 item.slotImage = Img(name + "Slot", item.transform, "slot");
                 item.slotText = Text(name + "SlotTxt", item.slotImage.transform);
                 item.contentImage = Img(name + "Card", item.transform);
+                // Only the card, shown in a filled slot, opens its postcard.
+                item.contentImage.gameObject.AddComponent<Button>().onClick.AddListener(() => album.AlbumItemClicked(index));
                 item.contentText = Text(name + "CardTxt", item.contentImage.transform);
                 item.slotSprite = new Sprite("slot");
                 album.albumItems.Add(item);

@@ -69,6 +69,7 @@ namespace WhoIs.Tests
             Assert.False(play.Shown("postcardPanel"));
             Assert.True(play.Shown("levelSelectionPanel"));
             Assert.Equal("completed", play.game.Resolve<LoginManager>().activeUserData.ReturnLevelById(3).status);
+            Assert.NotNull(play.game.Find("unit1Level3Status").GetComponent<Image>().sprite);
         }
 
         [Fact]
@@ -94,7 +95,9 @@ namespace WhoIs.Tests
             play.game.Wait(1);
             Assert.Equal("1 of 2", play.Text("albumPage"));
 
-            play.Click("albumItem2");
+            play.game.Click("albumItem1");
+            Assert.True(play.Shown("collectionPanel"));
+            play.Click("albumItem2Card");
             Assert.False(play.Shown("collectionPanel"));
             play.game.Wait(3);
             Assert.Equal("The Argo", play.Text("postcardTitle"));

@@ -128,6 +128,7 @@ namespace WhoIs.Tests
             play.Click("helpNextButton", "helpNextButton", "helpNextButton");
             Assert.Equal("Page 3 of 3", play.Text("helpTitle"));
             Assert.True(play.Shown("helpPage3"));
+            Assert.Equal("playButton is covered by menuBlocker", play.game.Click("playButton"));
             play.Click("closeHelpButton");
             Assert.False(play.Shown("helpPanel"));
 

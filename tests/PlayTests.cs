@@ -73,6 +73,7 @@ namespace WhoIs.Tests
             Assert.False(play.game.Find("dionysusOption").GetComponent<Button>().interactable);
 
             play.Click("athenaOption", "athenaConfirm");
+            Assert.Equal("", play.Text("athenaMessage"));
             var question = play.game.Resolve<ContentManager>().selectedItem;
             Assert.Equal(question.helperImage, play.game.Find("athenaImage").GetComponent<Image>().sprite.name);
             play.Reply(true);
@@ -98,6 +99,7 @@ namespace WhoIs.Tests
             play.Click("playOptionsButton");
             Assert.True(play.Shown("optionsPanel"));
             play.Click("musicToggle");
+            Assert.Equal(play.Answer(true).name + " is covered by optionsBlocker", play.game.Click(play.Answer(true).name));
             play.game.Wait(5);
             play.Click("resumeButton");
 

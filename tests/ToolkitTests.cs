@@ -38,11 +38,13 @@ namespace WhoIs.Tests
             play.CompleteLevels();
             play.Click("playButton", "collectionButton");
             play.game.Wait(1);
-            play.Click("albumItem1");
-            play.game.Wait(1.6f);
-            var spawner = play.game.Find("spawner");
-            Assert.Equal(3, spawner.GetComponentsInChildren<Transform>().Count(t => t.name == "Sparkle(Clone)"));
-            play.game.Wait(1);
+            play.Click("albumItem1Card");
+            play.game.Wait(0.5f);
+            // The spawn delays are random: count the spawned prefabs until the spawner ends.
+            int spawned = 0;
+            for (int frame = 0; frame < 40 && play.game.Find("spawner") is GameObject spawner; frame++, play.game.Frame())
+                spawned = spawner.GetComponentsInChildren<Transform>().Count(t => t.name == "Sparkle(Clone)");
+            Assert.Equal(3, spawned);
             Assert.Null(play.game.Find("spawner"));
         }
 

@@ -47,6 +47,7 @@ namespace Template.WhoIs
 
         public void UpdateImage(Sprite sprite)
         {
+            messageTxt.UpdateText(string.Empty);
             image.UpdateSprite(sprite);
             image.gameObject.SetActive(true);
         }

@@ -127,21 +127,38 @@ namespace WhoIs.Tests
             Assert.True(play.Shown("collectionPanel"));
         }
 
-        [Fact]
-        public void WinningTheLastLevelForTheFirstTimeLeadsFromThePostcardToTheTreasure()
+        /// <summary>Wins a bonus level from level selection and leaves its postcard by Back.</summary>
+        static void WinBonusLevelAndGoBack(Play play, string level)
         {
-            using var play = new Play();
-            play.Click("loginButton");
-            play.CompleteLevels(9);
-            play.OpenLevel("unit3Level3", null);
+            play.OpenLevel(level, null);
             play.Reply(true);
             play.Reply(true);
             play.Reply(true);
             play.Click("okButton");
             play.game.Wait(3);
             play.Click("postcardBackButton");
+        }
+
+        [Fact]
+        public void WinningTheLastLevelForTheFirstTimeLeadsFromThePostcardToTheTreasure()
+        {
+            using var play = new Play();
+            play.Click("loginButton");
+            play.CompleteLevels(9);
+            WinBonusLevelAndGoBack(play, "unit3Level3");
             Assert.True(play.Shown("treasurePanel"));
             Assert.Equal("You found every postcard!", play.Text("athenaSpeech"));
+        }
+
+        [Fact]
+        public void AWinAfterTheCollectionWasCompletedLeadsFromThePostcardBackToLevelSelection()
+        {
+            using var play = new Play();
+            play.Click("loginButton");
+            play.CompleteLevels();
+            WinBonusLevelAndGoBack(play, "unit1Level3");
+            Assert.True(play.Shown("levelSelectionPanel"));
+            Assert.False(play.Shown("treasurePanel"));
         }
     }
 }

@@ -120,6 +120,7 @@ namespace Template.WhoIs
             Debug.Log("Report:\n" + json);
 
 
+            bool collectionCompletedBefore = loginManager.activeUserData.LastLevelForCompletion();
             loginManager.activeUserData.coins += report.coins;
             loginManager.UpdateUserDataLevels(report, gameManager.gameSession.perfectLevel);
 
@@ -128,7 +129,7 @@ namespace Template.WhoIs
 
             // Flags the first completion of the whole collection so the postcard flow can later
             // raise CompletedCollectionForFirstTime.
-            if (loginManager.activeUserData.LastLevelForCompletion())
+            if (!collectionCompletedBefore && loginManager.activeUserData.LastLevelForCompletion())
             {
                 postcardPanel.completedCollectionForFirstTime = true;
             }

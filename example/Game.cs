@@ -45,9 +45,9 @@ namespace WhoIs.Example
             context.Install(scene.gameInstaller);
             context.Install(scene.sceneStateInstaller);
             scene.Bind(context.Container);
+            scene.HideStartHidden();
             context.InjectScene();
 
-            scene.HideStartHidden();
             PlayerLoop.Load();
             context.Initialize();
             Frame();

@@ -101,6 +101,7 @@ namespace WhoIs.Tests
             Assert.False(play.Shown("collectionPanel"));
             play.game.Wait(3);
             Assert.Equal("The Argo", play.Text("postcardTitle"));
+            Assert.False(play.Shown("postcardCollectionButton"));
             play.Click("postcardBackButton");
             Assert.True(play.Shown("collectionPanel"));
             play.Click("collectionBackButton");

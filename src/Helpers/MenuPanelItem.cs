@@ -94,15 +94,16 @@ namespace Template.Helpers
 
         void CheckReferences()
         {
-            // These lookups skip inactive children, unlike the panel's own lookups.
+            // Inactive children count too, as in the panel's own lookups, since the panel may be
+            // hidden when this runs.
             if (textMesh == null)
-                textMesh = GetComponentInChildren<TextMeshProUGUI>();
+                textMesh = GetComponentInChildren<TextMeshProUGUI>(true);
 
             if (image == null)
-                image = GetComponentInChildren<Image>();
+                image = GetComponentInChildren<Image>(true);
 
             if (spriteRenderer == null)
-                spriteRenderer = GetComponentInChildren<SpriteRenderer>();
+                spriteRenderer = GetComponentInChildren<SpriteRenderer>(true);
         }
     }
 }

@@ -288,8 +288,8 @@ namespace Template.WhoIs
 
         public string ReturnActiveUserName()
         {
-            // Returns null when the index is past the end of the list.
-            return userListData.users.Count > userListData.activeUserIndex ? userListData.users[userListData.activeUserIndex] : null;
+            // Returns null when the index is outside the list, as -1 is.
+            return userListData.activeUserIndex >= 0 && userListData.users.Count > userListData.activeUserIndex ? userListData.users[userListData.activeUserIndex] : null;
         }
 
         public bool UserExists(string userName)

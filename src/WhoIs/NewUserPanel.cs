@@ -158,7 +158,8 @@ namespace Template.WhoIs
             {
                 if (okButtonClosesPanel)
                 {
-                    ShowPanel(false);
+                    // Closed without clearing, since the next action reads the username.
+                    ShowPanel(false, false);
                 }
                 if (nextAction != null)
                 {

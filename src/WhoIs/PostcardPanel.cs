@@ -271,12 +271,13 @@ namespace Template.WhoIs
         /// </summary>
         void ShowButtonsDelayed(float delay, bool enable, bool inGame)
         {
-            // The string must match the name of ShowButtonCompleted on this object.
+            // The string must match the name of ShowButtonCompleted on this object, which adds the
+            // collection button in a level only; outside one, back already leads to the collection.
             animHelper.ActivateGameObjectsDelayed(
                 delay, 
                 0, 
                 enable,  
-                gameObject, 
+                inGame ? gameObject : null, 
                 "ShowButtonCompleted", 
                 backButton);
         }

@@ -379,8 +379,7 @@ namespace Template.WhoIs
                 nextAction = ShowGameDifficultyPanel;
             }
 
-            // The panel stays open under the next ones, since NewUserCompleted reads its username.
-            newUserPanel.SetNextAction(new NextAction(nextAction, false), false);          
+            newUserPanel.SetNextAction(new NextAction(nextAction, false));          
             newUserPanel.ShowPanel(true);
         }
 

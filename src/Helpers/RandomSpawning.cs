@@ -79,9 +79,10 @@ namespace Template.Helpers
                 {
                     var target = activeSpawningSet.targets.RandomOption();
                     GameObject FxGameObject = Instantiate(activeSpawningSet.prefabs.RandomOption(), target);
-                    // Offset lies in the target's local XY plane, at most maxRandomPosition away;
-                    // e.g. a radius of 10 and a unit-circle point of (0.5, 0.2) gives (5, 2).
-                    FxGameObject.transform.localPosition = UnityEngine.Random.insideUnitCircle * UnityEngine.Random.Range(activeSpawningSet.minRandomPosition, activeSpawningSet.maxRandomPosition);
+                    // Offset lies in the target's local XY plane, in a random direction, between
+                    // minRandomPosition and maxRandomPosition away; e.g. a distance of 10 and the
+                    // direction (0.6, 0.8) gives (6, 8).
+                    FxGameObject.transform.localPosition = UnityEngine.Random.insideUnitCircle.normalized * UnityEngine.Random.Range(activeSpawningSet.minRandomPosition, activeSpawningSet.maxRandomPosition);
 
                     yield return new WaitForSeconds(UnityEngine.Random.Range(activeSpawningSet.minSpawnDelay, activeSpawningSet.maxSpawnDelay));
                 }

@@ -171,8 +171,9 @@ namespace Template.WhoIs
 
         public HelperGUI ReturnHelperGUI(string description)
         {
-            // Returns the first helper with a matching description, or null if none matches.
-            return helperGUIs.FirstOrDefault(item => item.settings.description == description);
+            // Returns the first helper with a matching description, or null if none matches. Empty
+            // slots are skipped, as in the loops above.
+            return helperGUIs.FirstOrDefault(item => item != null && item.settings.description == description);
         }
 
         void CheckReferences()

@@ -145,10 +145,11 @@ namespace Template.WhoIs
 
         private void PlaySequenceStep(SequenceStep sequenceStep)
         {
+            bool stepEffectsPlayed = false;
             foreach (CharacterSet characterSet in settings.characterSets)
             {
                 // A character speaks in a step only if its description is in that step's speechs
-                // list. Its audio and particles play only then too.
+                // list. The step's audio and particles play once, with the first one that speaks.
                 bool active = sequenceStep.speechs.Contains(characterSet.description); //All sounds are also in the speechbuble list. If not, it wonÂ´t play.
 
                 EnableCharacter(characterSet, active);
@@ -165,7 +166,7 @@ namespace Template.WhoIs
                         characterSet.speechBubble.UpdateText(localization.Txt(speechSet.speechSteps[stepCounters[id]++].localizationKey));
 
                     //add particles
-                    if (sequenceStep.particles.Any())
+                    if (!stepEffectsPlayed && sequenceStep.particles.Any())
                     {
                         foreach (GameObject particle in sequenceStep.particles)
                         {
@@ -174,12 +175,13 @@ namespace Template.WhoIs
                     }
 
                     //play audio
-                    if (sequenceStep.audioClip != null)
+                    if (!stepEffectsPlayed && sequenceStep.audioClip != null)
                     {
                         // speechCounter has already been incremented here, so the repeat loop
                         // stops once the next step advances the counter.
                         StartCoroutine(PlaySfxSeq(sequenceStep, speechCounter));
                     }
+                    stepEffectsPlayed = true;
                 }
             }
         }

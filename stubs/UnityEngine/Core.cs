@@ -34,6 +34,7 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0, 0);
+        public Vector2 normalized => x == 0 && y == 0 ? zero : this * (float)(1 / Math.Sqrt(x * x + y * y));
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
     }

@@ -38,7 +38,7 @@ namespace Template.WhoIs
         public int activePageIndex = 0;
         public int[] activeContentIds;
         PageSide pageSide = PageSide.none;
-        PostcardPanel backgroundManager;
+        PostcardPanel postcardPanel;
         ContentManager contentManager;
         LoginManager loginManager;
         SceneStateManager sceneStateManager;
@@ -46,9 +46,9 @@ namespace Template.WhoIs
         AudioManager audioManager;
 
         [Inject]
-        public void Construct(PostcardPanel backgroundManager, ContentManager contentManager, LoginManager loginManager, SceneStateManager sceneStateManager, Localization localization, AudioManager audioManager)
+        public void Construct(PostcardPanel postcardPanel, ContentManager contentManager, LoginManager loginManager, SceneStateManager sceneStateManager, Localization localization, AudioManager audioManager)
         {
-            this.backgroundManager = backgroundManager;
+            this.postcardPanel = postcardPanel;
             this.contentManager = contentManager;
             this.loginManager = loginManager;
             this.sceneStateManager = sceneStateManager;
@@ -69,7 +69,7 @@ namespace Template.WhoIs
         {
             // This is a ceiling division: 10 items with 4 per page gives 2 + 1 = 3 pages.
             // itemsPerPages must not be zero.
-            return (backgroundManager.backgroundItems.Count / settings.itemsPerPages) + ((backgroundManager.backgroundItems.Count % settings.itemsPerPages > 0) ? 1 : 0);
+            return (postcardPanel.backgroundItems.Count / settings.itemsPerPages) + ((postcardPanel.backgroundItems.Count % settings.itemsPerPages > 0) ? 1 : 0);
         }
         public void SetActivePage(int pageIndex)
         {
@@ -86,7 +86,7 @@ namespace Template.WhoIs
             // Content ids are 1-based: page 1 with 4 per page starts at id 5. Unfilled entries
             // stay 0.
             int firstIdOnPage = (activePageIndex * settings.itemsPerPages) + 1;
-            if (firstIdOnPage <= backgroundManager.backgroundItems.Count)
+            if (firstIdOnPage <= postcardPanel.backgroundItems.Count)
             {
                 int index = 0;
                 for (int i = firstIdOnPage; i < firstIdOnPage + settings.itemsPerPages; i++)
@@ -109,11 +109,11 @@ namespace Template.WhoIs
                 int contentId = contentIds[i];
                 // Id 0 passes this check, so a slot is hidden only when the unit lookup returns
                 // null.
-                bool hasItem = contentId <= backgroundManager.backgroundItems.Count;
+                bool hasItem = contentId <= postcardPanel.backgroundItems.Count;
                 bool unitExist = loginManager.activeUserData.ReturnLevelsByUnitId(contentId) != null;
                 if ((hasItem) && (unitExist))
                 {
-                    albumItems[i].Init(backgroundManager.ReturnBackgroundById(contentId), (loginManager.activeUserData.IsUnitCompleted(contentId)) ? AlbumItemState.filled : AlbumItemState.empty, contentId);
+                    albumItems[i].Init(postcardPanel.ReturnBackgroundById(contentId), (loginManager.activeUserData.IsUnitCompleted(contentId)) ? AlbumItemState.filled : AlbumItemState.empty, contentId);
                 }
                 albumItems[i].Show((hasItem) && (unitExist), 0.3f);
                 // The items appear one after another, itemShowDelay apart. The buttons are

@@ -45,7 +45,7 @@ namespace Template.WhoIs
 
 		[Inject]
 		public SceneStateCollection (Settings settings, GameManager gameManager, LoginManager loginManager,
-			ContentManager contentManager, LevelManager levelManager, Album album, PostcardPanel backgroundManager, SpeechManager speechManager)
+			ContentManager contentManager, LevelManager levelManager, Album album, PostcardPanel postcardPanel, SpeechManager speechManager)
 		{
 			this.settings = settings;
 			this.gameManager = gameManager;
@@ -53,9 +53,7 @@ namespace Template.WhoIs
 			this.contentManager = contentManager;
 			this.levelManager = levelManager;
 			this.album = album;
-            // The postcard panel arrives under the parameter name backgroundManager; it is the
-            // same object used for postcards here.
-            this.postcardPanel = backgroundManager;
+            this.postcardPanel = postcardPanel;
             this.speechManager = speechManager;
 		}
 

@@ -78,10 +78,10 @@ namespace Template.WhoIs
 
         public void UpdateImageOption(string spriteName)
         {
-            // The cast throws if the helper described as "athena" is not an AthenaGUI, and pg is
-            // null when no helper has that description.
-            AthenaGUI pg = (AthenaGUI)ReturnHelperGUI("athena");
-            pg.UpdateHelperOptionImage(spriteName);
+            // The cast throws if the helper described as "athena" is not an AthenaGUI, and athenaGUI
+            // is null when no helper has that description.
+            AthenaGUI athenaGUI = (AthenaGUI)ReturnHelperGUI("athena");
+            athenaGUI.UpdateHelperOptionImage(spriteName);
         }
         /// <summary>
         /// Closes every open confirmation except the one belonging to newHelperGUI; with a null

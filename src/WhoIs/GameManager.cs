@@ -101,7 +101,7 @@ namespace Template.WhoIs
             ReportItem exists = ReturnReportItem(reportItem.itemId);
             if (exists == null)
             {
-                report.items.Add(reportItem as IReportItem);
+                report.items.Add(reportItem);
                 currentReportItem = reportItem;
                     }
           else

@@ -221,7 +221,7 @@ namespace Template.WhoIs
             // throws. It may be negative for the penalty.
             int adjusTimerSeconds = int.Parse(isCorrect ? gameManager.settings.ReturnRewardSet("correctTimerBonus").misc : gameManager.settings.ReturnRewardSet("wrongTimerPenalty").misc);
             timer.AdjustTimer(adjusTimerSeconds, settings.debugOn);
-            Component popUp = (Component)popUpManager.CreatePopUpAndReturn(timerPopUpPoint, CollectibleType.Time, adjusTimerSeconds);
+            Component popUp = popUpManager.CreatePopUpAndReturn(timerPopUpPoint, CollectibleType.Time, adjusTimerSeconds);
             // The popup is re-parented and centred on the timer anchor, whatever position it was
             // created with.
             popUp.transform.SetParent(timerPopUpPoint, false);

@@ -115,7 +115,7 @@ namespace Template.WhoIs
                 {
                     albumItems[i].Init(postcardPanel.ReturnBackgroundById(contentId), (loginManager.activeUserData.IsUnitCompleted(contentId)) ? AlbumItemState.filled : AlbumItemState.empty, contentId);
                 }
-                albumItems[i].Show((hasItem) && (unitExist), 0.3f);
+                albumItems[i].Show((hasItem) && (unitExist), settings.itemShowDuration);
                 // The items appear one after another, itemShowDelay apart. The buttons are
                 // re-enabled only after the last one has shown.
                 yield return new WaitForSeconds(settings.itemShowDelay);
@@ -129,7 +129,7 @@ namespace Template.WhoIs
             {
                 if (albumItem != null)
                 {
-                    albumItem.Show(enable, 0.3f);
+                    albumItem.Show(enable, settings.itemShowDuration);
                 }
             }
         }

@@ -150,7 +150,7 @@ namespace Template.WhoIs
             {
                 // A character speaks in a step only if its description is in that step's speechs
                 // list. The step's audio and particles play once, with the first one that speaks.
-                bool active = sequenceStep.speechs.Contains(characterSet.description); //All sounds are also in the speechbuble list. If not, it wonÂ´t play.
+                bool active = sequenceStep.speechs.Contains(characterSet.description); //All sounds are also in the speechbuble list. If not, it won´t play.
 
                 EnableCharacter(characterSet, active);
 
